@@ -379,8 +379,9 @@ namespace torneTec.SessionManagerGUI.IMLicUtil
 
                 foreach (var isInfo in isMgr.InstallationSets)
                 {
-                    // The installation set must equal a root directory, ignoring case.
-                    if (licAct.InstallationSet.Equals(isInfo.RootDirectory, StringComparison.InvariantCultureIgnoreCase))
+                    // The installation set must equal a root directory, ignoring case, or be the
+                    // wildcard "*".
+                    if (licAct.DontCareInstallationSet || licAct.InstallationSet.Equals(isInfo.RootDirectory, StringComparison.InvariantCultureIgnoreCase))
                     {
                         foreach (var path in isInfo.LicenseFilePaths)
                         {

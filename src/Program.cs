@@ -104,8 +104,9 @@ namespace torneTec.SessionManagerGUI.IMLicUtil
                             break;
 
                         // This covers Undefined (no options given) and Error (conflicting
-                        // options): both print the usage and still return 0.
+                        // options): both print the usage and return the syntax error code.
                         default:
+                            ret = ReturnCode.CommandLineSyntax;
                             ConsoleWriter.WriteErrorToConsole(@"SYNTAX ERROR -->");
                             ConsoleWriter.WriteUsage();
                             break;

@@ -28,6 +28,14 @@ namespace torneTec.SessionManagerGUI.IMLicUtil.Action
         }
 
         /// <summary>
+        /// The action as text, for messages and the log.
+        /// </summary>
+        public override string ToString()
+        {
+            return ActionAsText();
+        }
+
+        /// <summary>
         /// Each read recomputes Reason, so Reason reflects the field values at the last IsValid
         /// read, not the current ones.
         /// </summary>
@@ -53,9 +61,9 @@ namespace torneTec.SessionManagerGUI.IMLicUtil.Action
                 else
                 {
                     Version lv;
-                    // Version.TryParse needs two to four numeric parts, so "1" or "*" fails here;
-                    // a wildcard version therefore never passes IsValid.
-                    if(!Version.TryParse(LicenseVersion, out lv))
+                    // Version.TryParse needs two to four numeric parts, so "1" fails here; the
+                    // wildcard "*" is accepted.
+                    if(!DontCareLicenseVersion && !Version.TryParse(LicenseVersion, out lv))
                     {
                         msgBuilder.AppendLine("LicenseVersion: incorrect syntax.");
                         valid = false;
@@ -71,7 +79,7 @@ namespace torneTec.SessionManagerGUI.IMLicUtil.Action
                     msgBuilder.AppendLine("InstallationSet: is empty.");
                     valid = false;
                 }
-                else if(!new DirectoryInfo(InstallationSet).Exists)
+                else if(!DontCareInstallationSet && !new DirectoryInfo(InstallationSet).Exists)
                 {
                     msgBuilder.AppendLine("InstallationSet: path does not exist."); 
                     valid = false;
