@@ -496,7 +496,7 @@ namespace torneTec.SessionManagerGUI.IMLicUtil
                 }
                 else if (licAct.Deactivate)
                 {
-                    ret &= rtlf.DectivateLicenseByVersionAndID(licAct.LicenseName, licAct.LicenseVersion, licAct.LicenseID);
+                    ret &= rtlf.DeactivateLicenseFilterByVersionAndID(licAct.LicenseName, licAct.LicenseVersion, licAct.LicenseID);
                 }
                 else
                 {

@@ -76,7 +76,7 @@ namespace torneTec.SessionManagerGUI.Licensing
             return SetActive(true, licenseName, licenseVersion, licenseId);
         }
 
-        public bool DectivateLicenseByVersionAndID(string licenseName, string licenseVersion, string licenseId)
+        public bool DeactivateLicenseFilterByVersionAndID(string licenseName, string licenseVersion, string licenseId)
         {
             return SetActive(false, licenseName, licenseVersion, licenseId);
         }
