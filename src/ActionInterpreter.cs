@@ -48,10 +48,8 @@ namespace torneTec.SessionManagerGUI.IMLicUtil
                     }
                     else
                     {
-                        var str = licAct.ToString();
-
                         ConsoleWriter.WriteErrorToConsole(@"");
-                        ConsoleWriter.WriteErrorToConsole(@"Validation of command failed. Can not perform " + str + @".");
+                        ConsoleWriter.WriteErrorToConsole(@"Validation of command failed. Can not perform " + licAct + @".");
                         ConsoleWriter.WriteErrorToConsole(@"Reason(s):");
                         ConsoleWriter.WriteErrorToConsole(licAct.Reason);
                         ConsoleWriter.WriteErrorToConsole(@"");

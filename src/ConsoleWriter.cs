@@ -25,7 +25,7 @@ namespace torneTec.SessionManagerGUI.IMLicUtil
 
         internal static void WriteVersion()
         {
-            WriteInfoToConsole(string.Format("{0}", FileVersion));
+            WriteInfoToConsole(FileVersion);
         }
 
         internal static void WriteUsage()

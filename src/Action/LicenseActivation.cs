@@ -60,10 +60,9 @@ namespace torneTec.SessionManagerGUI.IMLicUtil.Action
                 }
                 else
                 {
-                    Version lv;
                     // Version.TryParse needs two to four numeric parts, so "1" fails here; the
                     // wildcard "*" is accepted.
-                    if(!DontCareLicenseVersion && !Version.TryParse(LicenseVersion, out lv))
+                    if(!DontCareLicenseVersion && !Version.TryParse(LicenseVersion, out _))
                     {
                         msgBuilder.AppendLine("LicenseVersion: incorrect syntax.");
                         valid = false;
